@@ -452,6 +452,7 @@ namespace RalviNex.baseClasses
 					_strDAY = DateTime.Today.ToString("dd");
 					_strMONTH = DateTime.Today.ToString("MM");
 					_strYEAR = DateTime.Today.ToString("yyyy");
+					MonthInDigit(_strMONTH);
 				}
 			}
 			catch

@@ -9,7 +9,8 @@ using System.Collections;
 namespace RalviNex
 {
     /// <summary>
-    /// Sends one message through smtp.gmail.com. Each sendEmail overload returns 1 on success, or
+    /// Sends one message through the SMTP host configured in the calling program's mailSettings,
+    /// or smtp.gmail.com where none is configured. Each sendEmail overload returns 1 on success, or
     /// -1 with the caught exception in exObj, and never throws to the caller.
     /// </summary>
     public class GarroDor
@@ -88,10 +89,10 @@ namespace RalviNex
                 //Setting from and to addresses as well as it display name
                 mail.From = new MailAddress(strEmailFrom, fromDisplayName);
 
-                string[] strarrToemailIds = EmailTo.Split(new String[] { ",", ", " }, StringSplitOptions.RemoveEmptyEntries);
+                string[] strarrToemailIds = EmailTo.Split(new String[] { ", ", "," }, StringSplitOptions.RemoveEmptyEntries);
                 // Names are matched to addresses by position. When no names are given, the single
                 // empty entry makes the first address fall back to its local part.
-                string[] strarrToDisplayNames = !string.IsNullOrEmpty(EmailToDisplayName) ? EmailToDisplayName.Split(new String[] { ",", ", " }, StringSplitOptions.RemoveEmptyEntries) : new string[] { "" };
+                string[] strarrToDisplayNames = !string.IsNullOrEmpty(EmailToDisplayName) ? EmailToDisplayName.Split(new String[] { ", ", "," }, StringSplitOptions.RemoveEmptyEntries) : new string[] { "" };
                 
                 for (int i = 0; i < strarrToemailIds.Length; i++)
                 {
@@ -117,8 +118,8 @@ namespace RalviNex
                 if (!string.IsNullOrEmpty(EmailToCC))
                 {
                     // CC is optional. Pairing and fallback follow the same rules as the To list.
-                    string[] strarrToCCList = EmailToCC.Split(new String[] { ",", ", " }, StringSplitOptions.RemoveEmptyEntries);
-                    string[] strarrToCCListDisplayNames = !string.IsNullOrEmpty(EmailToCCDisplayName) ? EmailToCCDisplayName.Split(new String[] { ",", ", " }, StringSplitOptions.RemoveEmptyEntries) : new string[] { "" };
+                    string[] strarrToCCList = EmailToCC.Split(new String[] { ", ", "," }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] strarrToCCListDisplayNames = !string.IsNullOrEmpty(EmailToCCDisplayName) ? EmailToCCDisplayName.Split(new String[] { ", ", "," }, StringSplitOptions.RemoveEmptyEntries) : new string[] { "" };
                     
                     for (int i = 0; i < strarrToCCList.Length; i++)
                     {
@@ -139,8 +140,8 @@ namespace RalviNex
                 if (!string.IsNullOrEmpty(EmailToBCC))
                 {
                     // BCC is optional, with the same positional name pairing as To and CC.
-                    string[] strarrToBCCList = EmailToBCC.Split(new String[] { ",", ", " }, StringSplitOptions.RemoveEmptyEntries);
-                    string[] strarrToBCCListDisplayNames = !string.IsNullOrEmpty(EmailToBCCDisplayName) ? EmailToBCCDisplayName.Split(new String[] { ",", ", " }, StringSplitOptions.RemoveEmptyEntries) : new string[] { "" };
+                    string[] strarrToBCCList = EmailToBCC.Split(new String[] { ", ", "," }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] strarrToBCCListDisplayNames = !string.IsNullOrEmpty(EmailToBCCDisplayName) ? EmailToBCCDisplayName.Split(new String[] { ", ", "," }, StringSplitOptions.RemoveEmptyEntries) : new string[] { "" };
 
                     for (int i = 0; i < strarrToBCCList.Length; i++)
                     {
@@ -171,7 +172,7 @@ namespace RalviNex
 
                 //Setting the SMTP host and protocol information
                 SmtpClient client = new SmtpClient();
-                client.Host = "smtp.gmail.com";
+                client.Host = string.IsNullOrEmpty(client.Host) ? "smtp.gmail.com" : client.Host;
                 // Port 587 with EnableSsl means STARTTLS on the submission port.
                 client.Port = 587;
                 //for EnableSsl To search for smpt.com and set Enabls=true Otherwise gmail won't authenticate.........
@@ -213,8 +214,8 @@ namespace RalviNex
                 //Setting from and to addresses as well as it display name
                 mail.From = new MailAddress(strEmailFrom, fromDisplayName);
 
-                string[] strarrToemailIds = EmailTo.Split(new String[] { ",", ", " }, StringSplitOptions.RemoveEmptyEntries);
-                string[] strarrToDisplayNames = !string.IsNullOrEmpty(EmailToDisplayName) ? EmailToDisplayName.Split(new String[] { ",", ", " }, StringSplitOptions.RemoveEmptyEntries) : new string[] { "" };
+                string[] strarrToemailIds = EmailTo.Split(new String[] { ", ", "," }, StringSplitOptions.RemoveEmptyEntries);
+                string[] strarrToDisplayNames = !string.IsNullOrEmpty(EmailToDisplayName) ? EmailToDisplayName.Split(new String[] { ", ", "," }, StringSplitOptions.RemoveEmptyEntries) : new string[] { "" };
 
                 for (int i = 0; i < strarrToemailIds.Length; i++)
                 {
@@ -233,8 +234,8 @@ namespace RalviNex
                 //Setting CC Email addresses with their respective display names
                 if (!string.IsNullOrEmpty(EmailToCC))
                 {
-                    string[] strarrToCCList = EmailToCC.Split(new String[] { ",", ", " }, StringSplitOptions.RemoveEmptyEntries);
-                    string[] strarrToCCListDisplayNames = !string.IsNullOrEmpty(EmailToCCDisplayName) ? EmailToCCDisplayName.Split(new String[] { ",", ", " }, StringSplitOptions.RemoveEmptyEntries) : new string[] { "" };
+                    string[] strarrToCCList = EmailToCC.Split(new String[] { ", ", "," }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] strarrToCCListDisplayNames = !string.IsNullOrEmpty(EmailToCCDisplayName) ? EmailToCCDisplayName.Split(new String[] { ", ", "," }, StringSplitOptions.RemoveEmptyEntries) : new string[] { "" };
 
                     for (int i = 0; i < strarrToCCList.Length; i++)
                     {
@@ -254,8 +255,8 @@ namespace RalviNex
                 //Setting BCC Email addresses with their respective display names
                 if (!string.IsNullOrEmpty(EmailToBCC))
                 {
-                    string[] strarrToBCCList = EmailToBCC.Split(new String[] { ",", ", " }, StringSplitOptions.RemoveEmptyEntries);
-                    string[] strarrToBCCListDisplayNames = !string.IsNullOrEmpty(EmailToBCCDisplayName) ? EmailToBCCDisplayName.Split(new String[] { ",", ", " }, StringSplitOptions.RemoveEmptyEntries) : new string[] { "" };
+                    string[] strarrToBCCList = EmailToBCC.Split(new String[] { ", ", "," }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] strarrToBCCListDisplayNames = !string.IsNullOrEmpty(EmailToBCCDisplayName) ? EmailToBCCDisplayName.Split(new String[] { ", ", "," }, StringSplitOptions.RemoveEmptyEntries) : new string[] { "" };
 
                     for (int i = 0; i < strarrToBCCList.Length; i++)
                     {
@@ -299,7 +300,7 @@ namespace RalviNex
                 SmtpClient client = new SmtpClient();
                 // No port is set here, so SmtpClient uses its configured or default port rather
                 // than the 587 used by the other overload.
-                client.Host = "smtp.gmail.com";
+                client.Host = string.IsNullOrEmpty(client.Host) ? "smtp.gmail.com" : client.Host;
                 //for EnableSsl To search for smpt.com and set Enabls=true Otherwise gmail won't authenticate.........
                 client.Credentials = new NetworkCredential(Cryptography.CryptorEngine.Decrypt(UserName, true), Cryptography.CryptorEngine.Decrypt(Password, true));
                 // EnableSsl is set after Credentials. Both must be in place before Send, and the
