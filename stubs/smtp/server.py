@@ -8,7 +8,7 @@ file into the spool folder, after X-Envelope-From and X-Envelope-To lines, so BC
     /usr/bin/python3 stubs/smtp/server.py SPOOL LOGIN PASSWORD [PORT]   (port 587 by default)
 
 At first start it makes a self-signed certificate for localhost with openssl beside this file
-(not committed) and trusts it for Mono with cert-sync --user.
+(not committed); at each start it trusts it for Mono with cert-sync --user.
 """
 import os
 import signal
@@ -26,11 +26,13 @@ KEY = os.path.join(HERE, "localhost.key")
 
 
 def make_certificate():
-    if os.path.exists(CERT) and os.path.exists(KEY):
-        return
-    subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-days", "3650",
-                    "-subj", "/CN=localhost", "-addext", "subjectAltName=DNS:localhost",
-                    "-keyout", KEY, "-out", CERT], check=True, capture_output=True)
+    if not (os.path.exists(CERT) and os.path.exists(KEY)):
+        # Mono's store files certificates by subject hash, so each one gets a subject of its own.
+        subject = "/CN=localhost/OU=SMTP stand-in " + os.urandom(4).hex()
+        subprocess.run(["openssl", "req", "-x509", "-newkey", "rsa:2048", "-nodes", "-days", "3650",
+                        "-subj", subject, "-addext", "subjectAltName=DNS:localhost",
+                        "-keyout", KEY, "-out", CERT], check=True, capture_output=True)
+    # Trusted at each start, so Mono trusts the certificate that this run serves.
     subprocess.run(["cert-sync", "--user", CERT], check=True, capture_output=True)
 
 
