@@ -44,6 +44,7 @@ namespace Tests
         {
             process.Kill();
             process.WaitForExit();
+            Directory.Delete(Spool, true);
         }
     }
 
