@@ -460,6 +460,7 @@ namespace RalviNex.baseClasses
 				_strDAY = DateTime.Today.ToString("dd");
 				_strMONTH = DateTime.Today.ToString("MM");
 				_strYEAR = DateTime.Today.ToString("yyyy");
+				MonthInDigit(_strMONTH);
 			}
 			// This runs outside the try, but FormatDate catches its own failures.
 			DateAfterCheck = FormatDate(DateFormatAs);
