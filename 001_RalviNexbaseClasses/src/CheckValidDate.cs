@@ -42,7 +42,6 @@ namespace RalviNex.baseClasses
 				}
 				else
 				{
-					string strDatePickerControlValue = DatePickerControlValue;
 					string[] strArr;
 
 					if (Separator != "/")
@@ -50,13 +49,13 @@ namespace RalviNex.baseClasses
 						// For a non-slash separator, runs of two or more whitespace characters
 						// collapse to one space and spaces become slashes, so "12  Jan 2020"
 						// splits into three parts.
-						strArr = (Regex.Replace(strDatePickerControlValue, @"\s{2,}", " ").Replace(" ", "/")).Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+						strArr = (Regex.Replace(DatePickerControlValue, @"\s{2,}", " ").Replace(" ", "/")).Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
 					}
 					else
 					{
 						// Here runs of two or more whitespace characters are deleted outright, not
 						// turned into a slash.
-						strArr = (Regex.Replace(strDatePickerControlValue, @"\s{2,}", "")).Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
+						strArr = (Regex.Replace(DatePickerControlValue, @"\s{2,}", "")).Split(new string[] { "/" }, StringSplitOptions.RemoveEmptyEntries);
 					}
 					// Exactly three parts are required; "12/01" or "12/01/2020/x" fails here.
 					if (strArr.Length > 3 || strArr.Length < 3)
@@ -94,7 +93,7 @@ namespace RalviNex.baseClasses
 					{
 						// The year must be exactly four characters and parse as an int, so "20"
 						// and "02020" are rejected.
-						if (_strYEAR.Length > 4 || _strYEAR.Length < 4 || CheckIntExists(_strYEAR.ToString()) == false)
+						if (_strYEAR.Length > 4 || _strYEAR.Length < 4 || CheckIntExists(_strYEAR) == false)
 						{
 							bo_CheckDate = false;
 						}
@@ -258,7 +257,6 @@ namespace RalviNex.baseClasses
 		private DateTime FormatDate(string FormatAs)
 		{
 			DateTime dtIniDate = new DateTime();
-			dtIniDate = default(DateTime);
 			try
 			{
 				switch (FormatAs)
@@ -414,16 +412,16 @@ namespace RalviNex.baseClasses
 					case "dd/MMM/yyyy":
 						// The three-letter form is cut from whatever month text was matched, so
 						// "January" and "Jan" both give "Jan".
-						TempDate = _strDAY + " " + _strMonthString.ToString().Substring(0, 3) + " " + _strYEAR;
+						TempDate = _strDAY + " " + _strMonthString.Substring(0, 3) + " " + _strYEAR;
 						break;
 					case "MMM/dd/yyyy":
-						TempDate = _strMonthString.ToString().Substring(0, 3) + " " + _strDAY + " " + _strYEAR;
+						TempDate = _strMonthString.Substring(0, 3) + " " + _strDAY + " " + _strYEAR;
 						break;
 					case "dd/MMMM/yyyy":
-						TempDate = _strDAY + " " + _strMonthString.ToString() + " " + _strYEAR;
+						TempDate = _strDAY + " " + _strMonthString + " " + _strYEAR;
 						break;
 					case "MMMM/dd/yyyy":
-						TempDate = _strMonthString.ToString() + " " + _strDAY + " " + _strYEAR;
+						TempDate = _strMonthString + " " + _strDAY + " " + _strYEAR;
 						break;
 					default:
 						break;
